@@ -206,8 +206,8 @@ namespace ADRScheduler
                         scheduledReportsPath = Path.Combine(schedulerInfo.StoragePath, today);
                         if (!Directory.Exists(scheduledReportsPath))
                             Directory.CreateDirectory(scheduledReportsPath);
-                        if (scheduledReportsPath.LastIndexOf('\\') != scheduledReportsPath.Length - 1)
-                            scheduledReportsPath = scheduledReportsPath + '\\';
+                        if (scheduledReportsPath.LastIndexOf(Path.DirectorySeparatorChar) != scheduledReportsPath.Length - 1)
+                            scheduledReportsPath = scheduledReportsPath + Path.DirectorySeparatorChar;
 
                         foreach (string path in attachments)
                         {

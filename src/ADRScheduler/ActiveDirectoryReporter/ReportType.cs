@@ -1,0 +1,9 @@
+namespace ActiveDirectoryReporter
+{
+    public enum ReportType
+    {
+        Users,
+        Groups,
+        Computers
+    }
+}
