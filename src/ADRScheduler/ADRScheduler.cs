@@ -58,23 +58,23 @@ namespace ADRScheduler
             //parse condition, reportname and field into list
             foreach (var item in schedulerInfo.SelectedItems)
             {
-                var Emp_List = new Schedule();
-                Emp_List.arguments = item.arguments;
-                Emp_List.reportName = item.reportName;
-                Emp_List.scopeDN = schedulerInfo.DomainName;
-                Emp_List.userReportType = (ActiveDirectoryReporter.ReportType)Enum.Parse(typeof(ActiveDirectoryReporter.ReportType), item.reportType);
-                Emp_List.directoryEntry = new DirectoryEntry(ActiveDirectoryUtility.GetLDAPPathFromDN(Emp_List.scopeDN));
-                Emp_List.domainEntry = new DirectoryEntry(ActiveDirectoryUtility.GetLDAPPathFromDN(ActiveDirectoryUtility.GetDomainDNFromThisDN(Emp_List.directoryEntry.Path)));
+                var schedule = new Schedule();
+                schedule.arguments = item.arguments;
+                schedule.reportName = item.reportName;
+                schedule.scopeDN = schedulerInfo.DomainName;
+                schedule.userReportType = (ReportType)Enum.Parse(typeof(ReportType), item.reportType);
+                schedule.directoryEntry = new DirectoryEntry(ActiveDirectoryUtility.GetLDAPPathFromDN(schedule.scopeDN));
+                schedule.domainEntry = new DirectoryEntry(ActiveDirectoryUtility.GetLDAPPathFromDN(ActiveDirectoryUtility.GetDomainDNFromThisDN(schedule.directoryEntry.Path)));
 
                 var columns = new List<string>();
                 if (!string.IsNullOrEmpty(item.selectedColumns))
                 {
                     columns = item.selectedColumns.Split(';').ToList();
                 }
-                Emp_List.selectedColumns = columns;
+                schedule.selectedColumns = columns;
 
-                scheduleList.Add(Emp_List);
-                Tracer.Log("Report named {0} has to be generated", Emp_List.reportName);
+                scheduleList.Add(schedule);
+                Tracer.Log("Report named {0} has to be generated", schedule.reportName);
             }
             Tracer.LogExit("Time needed to parse schedule file");
         }
@@ -88,22 +88,21 @@ namespace ADRScheduler
 
             var path = string.Empty;
             //generating reports
-            foreach (var Emp_rec in scheduleList)
+            foreach (Schedule schedule in scheduleList)
             {
                 try
                 {
                     Dictionary<string, object> errors;
                     //generate report based on condition
-                    path = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), ((Schedule)Emp_rec).reportName + schedulerInfo.ReportFileType);
+                    path = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), schedule.reportName + schedulerInfo.ReportFileType);
                     if (File.Exists(path))
                         File.Delete(path);
                     Tracer.Log("Generating report in {0} path", path);
-                    var arguments = ((Schedule)Emp_rec).arguments;
-                    var reportGenerator = new ADRReportGenerator(arguments, ((Schedule)Emp_rec).domainEntry,
-                                ((Schedule)Emp_rec).directoryEntry
-                                , ((Schedule)Emp_rec).userReportType, path, ((Schedule)Emp_rec).selectedColumns);
+                    var reportGenerator = new ADRReportGenerator(schedule.arguments, schedule.domainEntry,
+                                schedule.directoryEntry
+                                , schedule.userReportType, path, schedule.selectedColumns);
                     reportGenerator.GenerateReport(out errors);
-                    summaryDetails.GeneratedReportsWithNoofRecords[((Schedule)Emp_rec).reportName] = reportGenerator.NoOfRecords;
+                    summaryDetails.GeneratedReportsWithNoofRecords[schedule.reportName] = reportGenerator.NoOfRecords;
                     if (errors.Count > 0)
                     {
                         status += "Have encountered with errors; Errors are as below \n";
